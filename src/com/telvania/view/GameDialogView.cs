@@ -2,7 +2,6 @@ using UnityEngine;
 using System.Collections;
 using UnityEngine.UI;
 using PreviewLabs;
-using UnityEngine.SceneManagement;
 using System.Collections.Generic;
 using PlayerPrefs = PreviewLabs.PlayerPrefs;
 

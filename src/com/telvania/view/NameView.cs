@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using UnityEngine.Advertisements;
 using SmartLocalization;
 using PreviewLabs;
 using com.telvania.view;

@@ -1,0 +1,5 @@
+namespace com.telvania {
+	public static class Delegates {
+		public delegate void VoidDelegate();
+	}
+}
