@@ -225,7 +225,7 @@ namespace com.telvania {
 			var dialog = ViewController.Instance.gameOverDialog;
 			dialog.Init();
 
-			dialog.SetTextFormat (isNewHighScoreAll, isNewHighScore)
+			dialog.SetTextFormat (isNewHighScore, isNewHighScoreAll)
                   .SetMessage(score.ToString(), highScore.ToString(), (highScoreAll == 0) ? "???" : highScoreAll.ToString())
                   .SetOnClickListener(VIEW_ID.SECONDARY, delegate() {
 						Extensions.DelayExecution (this, 0.5f, OnClickPlayAgain);

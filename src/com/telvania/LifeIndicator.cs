@@ -40,6 +40,8 @@ namespace com.telvania {
 		void OnGameStarted () {
 			if (GameStateManager.GAME_MODE_ARCADE) {
 				lifeRemaining.text = GameStateManager.Instance.gameSettings.maxThrows.ToString();
+				// Shown again after a time attack game hid it.
+				lifeRemaining.transform.parent.gameObject.SetActive(true);
 			} else {
 				// Time attack has no lives, so the whole life display is hidden.
 				lifeRemaining.transform.parent.gameObject.SetActive(false);

@@ -140,9 +140,8 @@ namespace com.telvania.view
             for (int i = 0; i < maxScoresToLoad; i++)
             {
                 ScoreElement element = this.pool[i];
-                // Indexed before the i < scoreCount check, so the list needs at least
-                // maxScoresToLoad entries.
-                PlayerLeaderboardEntry entry = scoreList[i];
+                // Rows past the list have no entry: they stay blank, numbered by their place.
+                PlayerLeaderboardEntry entry = i < scoreCount ? scoreList[i] : null;
                 if (element == null)
                 {
                     element = Instantiate(scorePrefab);
@@ -150,7 +149,7 @@ namespace com.telvania.view
                     element.transform.SetParent(rectContent, false);
                     this.pool[i] = element;
                 }
-                string rank = (entry.Position + 1).ToString();
+                string rank = (i < scoreCount ? entry.Position + 1 : i + 1).ToString();
                 if (i < scoreCount)
                 {
                     string name = entry.DisplayName;
