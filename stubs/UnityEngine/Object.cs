@@ -458,7 +458,7 @@ namespace UnityEngine {
 			for (Type t = type; t != typeof (Component) && t != typeof (Behaviour) && t != typeof (MonoBehaviour) && t != typeof (Object) && t != typeof (ScriptableObject); t = t.BaseType) {
 				foreach (FieldInfo f in t.GetFields (BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)) {
 					bool engineType = t.Assembly == typeof (Object).Assembly;
-					if (engineType || (f.IsPublic || f.IsDefined (typeof (SerializeField))) && !f.IsNotSerialized) yield return f;
+					if (engineType || (f.IsPublic || f.IsDefined (typeof (SerializeField))) && !f.IsDefined (typeof (NonSerializedAttribute))) yield return f;
 				}
 			}
 		}
@@ -472,7 +472,7 @@ namespace UnityEngine {
 				if (f.GetValue (target) != null || t.IsValueType) continue;
 				if (t.IsArray) f.SetValue (target, Array.CreateInstance (t.GetElementType (), 0));
 				else if (t == typeof (string)) f.SetValue (target, "");
-				else if (t.IsSerializable && !typeof (Object).IsAssignableFrom (t) && !t.Namespace.StartsWith ("System") && t.GetConstructor (Type.EmptyTypes) != null) {
+				else if (t.IsDefined (typeof (SerializableAttribute), false) && !typeof (Object).IsAssignableFrom (t) && !t.Namespace.StartsWith ("System") && t.GetConstructor (Type.EmptyTypes) != null) {
 					f.SetValue (target, Activator.CreateInstance (t));
 				}
 			}
