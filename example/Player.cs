@@ -127,7 +127,7 @@ public class Player {
 	public string Screen() {
 		string screen = "";
 		foreach (Text text in Resources.FindObjectsOfTypeAll<Text>().Where(t => t.isActiveAndEnabled)) {
-			if (!shown.TryGetValue(text, out string was) || was != text.text) {
+			if (shown.TryGetValue(text, out string was) ? was != text.text : text.text.Length > 0) {
 				screen += string.Format("  {0}: {1}\n", text.name, text.text);
 			}
 			shown[text] = text.text;

@@ -5,11 +5,6 @@ using Xunit;
 using PlayerPrefs = PreviewLabs.PlayerPrefs;
 
 public class PlayTests : SceneTest {
-	void Miss() {
-		Assert.True(player.Throw(0f, 0.5f));
-		player.Wait(2f);
-	}
-
 	static bool DotsShown() {
 		return Resources.FindObjectsOfTypeAll<SpriteRenderer>().Any(r => r.name == "Dot(Clone)" && r.gameObject.activeInHierarchy);
 	}
@@ -198,10 +193,7 @@ public class PlayTests : SceneTest {
 		StartGame();
 		ThrowAtNet();
 		player.Wait(2f);
-		Miss();
-		Miss();
-		Miss();
-		player.Wait(1f);
+		LoseAllLives();
 		Assert.Equal("1", Shown("ScoreValue"));
 		Assert.Equal("1", Shown("BestValue"));
 		Assert.Equal("???", Shown("WorldValue"));

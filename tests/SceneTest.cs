@@ -77,13 +77,27 @@ public abstract class SceneTest : IDisposable {
 		Assert.True(player.Throw(drag.x, drag.y));
 	}
 
+	protected void Miss() {
+		Assert.True(player.Throw(0f, 0.5f));
+		player.Wait(2f);
+	}
+
+	// Three misses, and the game-over dialog is shown.
+	protected void LoseAllLives() {
+		Miss();
+		Miss();
+		Miss();
+		player.Wait(1f);
+	}
+
 	protected static T Find<T>(string name) where T : Component {
 		return Resources.FindObjectsOfTypeAll<T>().First(c => c.name == name);
 	}
 
+	// The text of the shown label of that name, or null.
 	protected static string Shown(string name) {
-		Text text = Find<Text>(name);
-		return text.isActiveAndEnabled ? text.text : null;
+		Text text = Resources.FindObjectsOfTypeAll<Text>().FirstOrDefault(t => t.name == name && t.isActiveAndEnabled);
+		return text == null ? null : text.text;
 	}
 
 	protected static bool IsShown(string name) {

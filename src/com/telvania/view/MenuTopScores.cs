@@ -140,7 +140,7 @@ namespace com.telvania.view
             for (int i = 0; i < maxScoresToLoad; i++)
             {
                 ScoreElement element = this.pool[i];
-                // Rows past the list have no entry: they stay blank, numbered by their place.
+                // Rows past the list have no entry and stay blank.
                 PlayerLeaderboardEntry entry = i < scoreCount ? scoreList[i] : null;
                 if (element == null)
                 {
@@ -149,7 +149,7 @@ namespace com.telvania.view
                     element.transform.SetParent(rectContent, false);
                     this.pool[i] = element;
                 }
-                string rank = (i < scoreCount ? entry.Position + 1 : i + 1).ToString();
+                string rank = i < scoreCount ? (entry.Position + 1).ToString() : string.Empty;
                 if (i < scoreCount)
                 {
                     string name = entry.DisplayName;
