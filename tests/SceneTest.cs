@@ -66,13 +66,13 @@ public abstract class SceneTest : IDisposable {
 	/// A drag from the ball in hand that throws it through the net after flight seconds (the
 	/// start's throw: 3 units/s a unit dragged).
 	/// </summary>
-	protected Vector2 Aim(float flight = 1f) {
+	protected Vector2 Aim(float flight = 1.4f) {
 		Vector2 ball = Player.BallInHand().transform.position;
 		var velocity = new Vector2((GameScene.NET.x - ball.x) / flight, (GameScene.NET.y - ball.y) / flight + 4.905f * flight);
 		return -velocity / 3f;
 	}
 
-	protected void ThrowAtNet(float flight = 1f) {
+	protected void ThrowAtNet(float flight = 1.4f) {
 		Vector2 drag = Aim(flight);
 		Assert.True(player.Throw(drag.x, drag.y));
 	}
