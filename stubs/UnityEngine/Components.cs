@@ -20,7 +20,6 @@ namespace UnityEngine {
 	public class CanvasRenderer {
 		float alpha = 1f;
 		public void SetAlpha (float alpha) { this.alpha = alpha; }
-		public float GetAlpha () { return alpha; }
 	}
 
 	public class Animator : Behaviour {
@@ -35,9 +34,8 @@ namespace UnityEngine {
 		public AudioClip clip;
 		public float volume = 1f;
 		public float pitch = 1f;
-		public bool isPlaying { get; private set; }
-
-		public void Play () { isPlaying = clip != null; }
+		// Nothing is heard: the clip set last is what plays.
+		public void Play () { }
 	}
 }
 

@@ -86,14 +86,13 @@ namespace UnityEngine {
 
 		public static void MouseDown (Vector2 position) {
 			Input.mousePosition = position;
-			Input.buttonDown = Input.button = true;
+			Input.buttonDown = true;
 		}
 
 		public static void MouseMove (Vector2 position) { Input.mousePosition = position; }
 
 		public static void MouseUp (Vector2 position) {
 			Input.mousePosition = position;
-			Input.button = false;
 			Input.buttonUp = true;
 		}
 
@@ -114,12 +113,11 @@ namespace UnityEngine {
 	public enum KeyCode { None = 0, Escape = 27 }
 
 	public static class Input {
-		internal static bool button, buttonDown, buttonUp, escape;
+		internal static bool buttonDown, buttonUp, escape;
 		public static Vector3 mousePosition;
 
 		public static bool GetMouseButtonDown (int button) { return button == 0 && buttonDown; }
 		public static bool GetMouseButtonUp (int button) { return button == 0 && buttonUp; }
-		public static bool GetMouseButton (int button) { return button == 0 && Input.button; }
 		public static bool GetKeyDown (KeyCode key) { return key == KeyCode.Escape && escape; }
 
 		// Presses and releases last one frame.
@@ -144,7 +142,6 @@ namespace UnityEngine {
 		}
 
 		public static void Log (object message) { Write (message, LogType.Log); }
-		public static void LogWarning (object message) { Write (message, LogType.Warning); }
 		public static void LogError (object message) { Write (message, LogType.Error); }
 		public static void LogException (Exception exception) { Write (exception, LogType.Exception); }
 	}

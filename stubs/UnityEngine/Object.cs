@@ -49,8 +49,6 @@ namespace UnityEngine {
 			else if (obj is Component c) c.DestroyComponent ();
 			else obj.destroyed = true;
 		}
-
-		public static void DontDestroyOnLoad (Object obj) { }
 	}
 
 	public class ScriptableObject : Object {
@@ -147,10 +145,6 @@ namespace UnityEngine {
 			}
 		}
 
-		public static GameObject Find (string name) {
-			return Host.objects.FirstOrDefault (go => go.name == name && go.activeInHierarchy);
-		}
-
 		// This object and all below it, parents first.
 		internal IEnumerable<GameObject> Tree () {
 			yield return this;
@@ -223,7 +217,7 @@ namespace UnityEngine {
 		}
 	}
 
-	public class Transform : Component, IEnumerable {
+	public class Transform : Component {
 		internal Transform parentTf;
 		internal readonly List<Transform> children = new List<Transform> ();
 
@@ -231,9 +225,6 @@ namespace UnityEngine {
 		public Quaternion localRotation { get; set; } = Quaternion.identity;
 		public Vector3 localScale { get; set; } = Vector3.one;
 		public Transform parent { get { return parentTf; } set { SetParent (value); } }
-		public int childCount { get { return children.Count; } }
-		public Transform GetChild (int index) { return children[index]; }
-		public IEnumerator GetEnumerator () { return children.ToArray ().GetEnumerator (); }
 
 		public Vector3 lossyScale {
 			get { return parentTf == null ? localScale : Vector3.Scale (parentTf.lossyScale, localScale); }

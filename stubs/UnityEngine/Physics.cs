@@ -36,7 +36,6 @@ namespace UnityEngine {
 	public class Collision2D {
 		public Collider2D collider;
 		public Collider2D otherCollider;
-		public Rigidbody2D rigidbody { get { return collider.attachedRigidbody; } }
 		public GameObject gameObject { get { return collider.gameObject; } }
 	}
 
