@@ -21,6 +21,8 @@ public class PlayTests : SceneTest {
 		player.Wait(9f);
 		Assert.Equal(1, GameStateManager.throwCount);
 		Assert.Equal(1f, Find<CanvasGroup>("Tip4").alpha);
+		player.Wait(4f);
+		Assert.NotNull(Player.BallInHand());
 
 		Do("GotIt");
 		Assert.False(PlayerPrefs.GetBool("hMode", true));
@@ -29,7 +31,9 @@ public class PlayTests : SceneTest {
 		Assert.True(GameStateManager.isGameActive);
 		Assert.Equal("0", Shown("Score"));
 		Assert.Equal("3", Shown("Lives"));
-		Assert.NotNull(Player.BallInHand());
+		ThrowAtNet();
+		player.Wait(2f);
+		Assert.Equal("1", Shown("Score"));
 	}
 
 	[Fact]
@@ -179,6 +183,8 @@ public class PlayTests : SceneTest {
 		Assert.Equal("0", Shown("Score"));
 		Assert.True(GameStateManager.isGameActive);
 		Assert.False(IsShown("GameOverDialog"));
+		Miss();
+		Assert.Equal("2", Shown("Lives"));
 
 		Do("Pause");
 		Do("Leave");

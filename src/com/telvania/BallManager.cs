@@ -136,8 +136,8 @@ namespace com.telvania {
 		}
 
 		public void OnGameStarted() {
-			// A ball left in hand by the tutorial is returned to the pool first, so SpawnBall does
-			// not drop it.
+			// A ball left in hand by the tutorial or the last game is returned to the pool first, so
+			// SpawnBall does not drop it.
 			if (activeBall != null) {
 				activeBall.gameObject.SetActive(false);
 				balls.Enqueue(activeBall);
@@ -298,7 +298,6 @@ namespace com.telvania {
 		public void OnGameFinishedEvent() {
 			isGameActive = false;
 			isDragging = false;
-			activeBall = null;
 			trajecotryHelper.EndDrag();
 		}
 
@@ -419,7 +418,6 @@ namespace com.telvania {
 			// Help mode is cleared before StartGame, which reads the stored flag again.
 			// OnStopTutorial has already stored it as false.
 			GameStateManager.isInHelpMode = false;
-			activeBall = null;
 			GameStateManager.Instance.StartGame();
 		}
 	}
