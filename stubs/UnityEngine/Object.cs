@@ -97,9 +97,7 @@ namespace UnityEngine {
 			if (active == value) return;
 			bool was = activeInHierarchy;
 			active = value;
-			bool now = activeInHierarchy;
-			if (now && !was && !Host.loading) Messages.Activate (this);
-			if (was && !now) Messages.Deactivate (this);
+			Messages.HierarchyChanged (this, was);
 		}
 
 		public bool CompareTag (string tag) { return this.tag == tag; }
@@ -208,7 +206,7 @@ namespace UnityEngine {
 
 		internal void DestroyComponent () {
 			if (this is MonoBehaviour mb) {
-				if (mb.enabledSent) Messages.Send (mb, "OnDisable");
+				Messages.Disable (mb);
 				if (mb.awoken) Messages.Send (mb, "OnDestroy");
 				Host.StopCoroutines (mb);
 			}
@@ -258,9 +256,7 @@ namespace UnityEngine {
 			parentTf = newParent;
 			if (newParent != null) newParent.children.Add (this);
 			if (worldPositionStays) position = world;
-			bool now = go.activeInHierarchy;
-			if (now && !was && !Host.loading) Messages.Activate (go);
-			if (was && !now) Messages.Deactivate (go);
+			Messages.HierarchyChanged (go, was);
 		}
 
 		public int GetSiblingIndex () { return parentTf == null ? 0 : parentTf.children.IndexOf (this); }
@@ -300,10 +296,7 @@ namespace UnityEngine {
 				isEnabled = value;
 				if (this is MonoBehaviour mb && go.activeInHierarchy && mb.awoken) {
 					if (value) Messages.Wake (mb);
-					else if (mb.enabledSent) {
-						mb.enabledSent = false;
-						Messages.Send (mb, "OnDisable");
-					}
+					else Messages.Disable (mb);
 				}
 			}
 		}
@@ -430,13 +423,23 @@ namespace UnityEngine {
 		internal static void Deactivate (GameObject root) {
 			foreach (GameObject go in root.Tree ().ToArray ()) {
 				foreach (MonoBehaviour mb in go.components.OfType<MonoBehaviour> ().ToArray ()) {
-					if (mb.enabledSent) {
-						mb.enabledSent = false;
-						Send (mb, "OnDisable");
-					}
+					Disable (mb);
 					Host.StopCoroutines (mb);
 				}
 			}
+		}
+
+		internal static void Disable (MonoBehaviour mb) {
+			if (!mb.enabledSent) return;
+			mb.enabledSent = false;
+			Send (mb, "OnDisable");
+		}
+
+		// Wakes what came into the active hierarchy (not while a scene loads), disables what left it.
+		internal static void HierarchyChanged (GameObject root, bool wasActive) {
+			bool now = root.activeInHierarchy;
+			if (now && !wasActive && !Host.loading) Activate (root);
+			if (wasActive && !now) Deactivate (root);
 		}
 	}
 
