@@ -153,6 +153,10 @@ public class MenuTests : SceneTest {
 		Assert.True(IsShown("MyRow"));
 		Assert.Equal("51", Text(Find<ScoreElement>("MyRow"), "Rank"));
 		Assert.Equal(Color.yellow, Background("ANONYMOUS"));
+		// A short board without the player's entry pins nothing and throws nothing.
+		var shortBoard = new List<PlayerLeaderboardEntry> { new PlayerLeaderboardEntry { DisplayName = "USAnn", PlayFabId = "ann", StatValue = 9 } };
+		Resources.FindObjectsOfTypeAll<MenuTopScores>().First().UpdateScores(shortBoard);
+		Assert.Equal(new[] { "1 Ann 9 US" }, Rows());
 
 		PlayFabSettings.TitleId = "another title";
 		Do("TimeAttackTab");

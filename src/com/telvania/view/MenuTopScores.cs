@@ -181,11 +181,12 @@ namespace com.telvania.view
                 }
             }
 
-            // When the player is not in the shown rows, entry 50 is used for the pinned row below
-            // the list, and the scroll area is raised to make room.
-            if (!isUserFound)
+            // When the player is not in the shown rows, the entry after them (the player's own,
+            // which PlayfabManager adds) is used for the pinned row below the list, and the scroll
+            // area is raised to make room. A list without it pins no row.
+            if (!isUserFound && scoreCount > maxScoresToLoad)
             {
-                PlayerLeaderboardEntry entry = scoreList[50];
+                PlayerLeaderboardEntry entry = scoreList[maxScoresToLoad];
                 string name = entry.DisplayName;
                 if (string.IsNullOrEmpty(name))
                 {
@@ -199,10 +200,10 @@ namespace com.telvania.view
                 string score = name.Substring(2);
                 string shots = entry.StatValue.ToString();
 
-                // A player tied with entry 49 is given position 50 so the displayed rank reads 51,
-                // next to the last listed row.
-                if (entry.StatValue == scoreList[49].StatValue)
-                    entry.Position = 50;
+                // A player tied with the last listed row is given the position after it, so the
+                // displayed rank reads one past that row.
+                if (entry.StatValue == scoreList[maxScoresToLoad - 1].StatValue)
+                    entry.Position = maxScoresToLoad;
 
                 string rank = entry.Position >= 999999 ? "999999+" : (entry.Position + 1).ToString();
                 myScoreElement.Show(rank, countryFlat, score, shots, highlightColor);
