@@ -86,14 +86,16 @@ namespace com.telvania
         /// <returns>true for the ball being unlocked, false otherwise</returns>
         public bool IsUnlocked()
         {
-            if (value == 0)
-            {
-                return true;
-            }
-
+            // Init comes first: OnEnable reads the key table even for a ball that is always
+            // unlocked.
             if (!isInitialized)
             {
                 Init();
+            }
+
+            if (value == 0)
+            {
+                return true;
             }
 
             int pref = PlayerPrefs.GetInt(key, 0);
