@@ -136,11 +136,12 @@ namespace com.telvania
         /// </summary>
         public float GetGameDuration()
         {
-            if (runningGameTimerEnded < runningGameTimerStarted)
-                runningGameTimerEnded = Time.unscaledTime;
+            float timerEnded = runningGameTimerEnded;
+            if (timerEnded < runningGameTimerStarted)
+                timerEnded = Time.unscaledTime;
 
-            Debug.Log("Time: " + (runningGameTimerEnded - runningGameTimerStarted));
-            return runningGameTimerEnded - runningGameTimerStarted;
+            Debug.Log("Time: " + (timerEnded - runningGameTimerStarted));
+            return timerEnded - runningGameTimerStarted;
         }
 
         /// <summary>
