@@ -401,9 +401,9 @@ namespace com.telvania {
 				yield return null;
 			}
 
-			// A group faded to 0 is set active again here, not hidden.
+			// A group faded to 0 is hidden.
 			if (group.alpha == 0) {
-				group.gameObject.SetActive(true);
+				group.gameObject.SetActive(false);
 			}
 		}
 
