@@ -155,7 +155,7 @@ public class MenuTests : SceneTest {
 		Assert.Equal(Color.yellow, Background("ANONYMOUS"));
 		// A short board without the player's entry pins nothing and throws nothing.
 		var shortBoard = new List<PlayerLeaderboardEntry> { new PlayerLeaderboardEntry { DisplayName = "USAnn", PlayFabId = "ann", StatValue = 9 } };
-		Resources.FindObjectsOfTypeAll<MenuTopScores>().First().UpdateScores(shortBoard);
+		Find<MenuTopScores>("Board").UpdateScores(shortBoard);
 		Assert.Equal(new[] { "1 Ann 9 US" }, Rows());
 
 		PlayFabSettings.TitleId = "another title";
