@@ -108,15 +108,15 @@ namespace com.telvania.view {
 			SoundManager.Instance.PlaySound (SFX.UI_BUTTON);
 			isInteractable = false;
 			switch (type) {
-				case 0:
+				case ButtonType.NEUTRAL:
 					if (OnClickNeutralButton != null) {
 						OnClickNeutralButton ();
 					}
 					break;
-				case 1:
+				case ButtonType.POSITIVE:
 					OnClickPositiveButton ();
 					break;
-				case -1:
+				case ButtonType.NEGATIVE:
 					OnClickNegativeButton ();
 					break;
 			}
@@ -138,13 +138,13 @@ namespace com.telvania.view {
 
 		public DialogView SetButtonText (int which, string prompt) {
 			switch (which) {
-				case 1:
+				case ButtonType.POSITIVE:
 					txtPositive.text = prompt;
 					break;
-				case 0:
+				case ButtonType.NEUTRAL:
 					txtNeutral.text = prompt;
 					break;
-				case -1:
+				case ButtonType.NEGATIVE:
 					txtNegative.text = prompt;
 					break;
 
@@ -154,13 +154,13 @@ namespace com.telvania.view {
 
 		public DialogView SetOnClickListener (int which, Delegates.VoidDelegate listener) {
 			switch (which) {
-				case 1:
+				case ButtonType.POSITIVE:
 					OnClickPositiveButton = listener;
 					break;
-				case 0:
+				case ButtonType.NEUTRAL:
 					OnClickNeutralButton = listener;
 					break;
-				case -1:
+				case ButtonType.NEGATIVE:
 					OnClickNegativeButton = listener;
 					break;
 			}

@@ -42,13 +42,13 @@ namespace com.telvania.view {
 				dlg.Init ();
 				// The dialog's neutral button re-enables the inputs so the player can try again.
 				dlg.SetMessage(Extensions.GetLocalizedText(errorNameShort))
-				.SetOnClickListener (0, OnPressNeutralButton)
+				.SetOnClickListener (DialogView.ButtonType.NEUTRAL, OnPressNeutralButton)
 				.Show ();
 			} else if (!CommonUtils.IsFreeFromProfanity (name)) {
 				DialogView dlg = ViewController.Instance.genericDialog;
 				dlg.Init ();
 				dlg.SetMessage(Extensions.GetLocalizedText(errorNameInvalid))
-				.SetOnClickListener (0, OnPressNeutralButton)
+				.SetOnClickListener (DialogView.ButtonType.NEUTRAL, OnPressNeutralButton)
 				.Show ();
 			} else {
                 VirtualHideEnded = base.OnHideEnded;
