@@ -183,12 +183,12 @@ namespace com.telvania {
 		}
 
 		void UpdateStats() {
-			int totalStats = PlayerPrefs.GetInt ("totalThrows", 0);
-			totalStats += throwCount;
+			int totalThrows = PlayerPrefs.GetInt ("totalThrows", 0);
+			totalThrows += throwCount;
 			int totalScore = PlayerPrefs.GetInt ("totalScore", 0);
 			totalScore += score;
 			int longestStreak = PlayerPrefs.GetInt ("longestStreak", 0);
-			PlayerPrefs.SetInt ("totalThrows", totalStats);
+			PlayerPrefs.SetInt ("totalThrows", totalThrows);
 			PlayerPrefs.SetInt ("totalScore", totalScore);
 			if (bestStreak > longestStreak) {
 				PlayerPrefs.SetInt ("longestStreak", bestStreak);

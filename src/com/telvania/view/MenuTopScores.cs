@@ -126,7 +126,7 @@ namespace com.telvania.view
 
             scrollRect.verticalNormalizedPosition = 1;
             rectScroll.offsetMin = new Vector2(16, 24);
-            string currentUserFbId = PlayerPrefs.GetString("id", string.Empty);
+            string currentPlayFabId = PlayerPrefs.GetString("id", string.Empty);
 
             if (this.pool == null)
             {
@@ -157,23 +157,23 @@ namespace com.telvania.view
                     {
                         name = NAME_ANONYMOUS;
                     }
-                    Sprite countryFlat = null;
+                    Sprite countryFlag = null;
                     // The first two characters of the name choose the flag and the rest is shown
                     // as the name, e.g. "GBSam" gives flag "GB" and name "Sam".
-                    if (!countryInfo.countryData.TryGetValue(name.Substring(0, 2), out countryFlat))
+                    if (!countryInfo.countryData.TryGetValue(name.Substring(0, 2), out countryFlag))
                     {
-                        countryFlat = flatUnknownCountry;
+                        countryFlag = flatUnknownCountry;
                     }
-                    string score = name.Substring(2);
+                    string playerName = name.Substring(2);
                     string shots = entry.StatValue.ToString();
 
-                    if (entry.PlayFabId == currentUserFbId)
+                    if (entry.PlayFabId == currentPlayFabId)
                     {
                         isUserFound = true;
-                        element.Show(rank, countryFlat, score, shots, highlightColor);
+                        element.Show(rank, countryFlag, playerName, shots, highlightColor);
                     }
                     else
-                        element.Show(rank, countryFlat, score, shots, (i % 2 == 0) ? evenElementColor : oddElementColor);
+                        element.Show(rank, countryFlag, playerName, shots, (i % 2 == 0) ? evenElementColor : oddElementColor);
                 }
                 else
                 {
@@ -192,12 +192,12 @@ namespace com.telvania.view
                 {
                     name = NAME_ANONYMOUS;
                 }
-                Sprite countryFlat = null;
-                if (!countryInfo.countryData.TryGetValue(name.Substring(0, 2), out countryFlat))
+                Sprite countryFlag = null;
+                if (!countryInfo.countryData.TryGetValue(name.Substring(0, 2), out countryFlag))
                 {
-                    countryFlat = flatUnknownCountry;
+                    countryFlag = flatUnknownCountry;
                 }
-                string score = name.Substring(2);
+                string playerName = name.Substring(2);
                 string shots = entry.StatValue.ToString();
 
                 // A player tied with the last listed row is given the position after it, so the
@@ -206,7 +206,7 @@ namespace com.telvania.view
                     entry.Position = maxScoresToLoad;
 
                 string rank = entry.Position >= 999999 ? "999999+" : (entry.Position + 1).ToString();
-                myScoreElement.Show(rank, countryFlat, score, shots, highlightColor);
+                myScoreElement.Show(rank, countryFlag, playerName, shots, highlightColor);
                 rectScroll.offsetMin = new Vector2(16, 68);
                 myScoreElement.ResizeElements();
                 myScoreElement.gameObject.SetActive(true);
