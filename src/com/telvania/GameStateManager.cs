@@ -57,7 +57,6 @@ namespace com.telvania {
 
 		public void ResetGameState() {
 			timeLeft = score = throwCount = touchCount = bestStreak = 0;
-			score = 0;
 			highScoreActivated = false;
 			isGameActive = false;
 		}

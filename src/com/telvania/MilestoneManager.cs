@@ -110,7 +110,6 @@ namespace com.telvania
         {
             if (ball != this)
             {
-                bool isOpen = IsUnlocked();
                 SetColor(IsUnlocked(), false);
             }
         }
